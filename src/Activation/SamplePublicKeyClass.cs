@@ -35,30 +35,30 @@ namespace Activation
 		/// </summary>
 		public static string Deactivate()
 		{
-			lock (Licensing2.DecryptingLicenseProvider.eyUudZFa7Q)
+			lock (Licensing2.DecryptingLicenseProvider.CacheLock)
 			{
 				ResultText = string.Empty;
-				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.e53w34m968awCm9P85taUZe(33554534)), null, true, false, true, false, string.Empty, string.Empty, null, false, false, false);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Deactivated);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Deactivated);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.ResolveTypeHandle(33554534)), null, true, false, true, false, string.Empty, string.Empty, null, false, false, false);
+				LicenseServices.License.GetInstance().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				LicenseServices.License.GetInstance().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				LicenseServices.License.GetInstance().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Deactivated);
 				return ResultText;
 			}
 		}
 
 		/// <summary>
-		/// Same as Deactivate, except the six flags are combined by e7wM7VNnA. That result goes
+		/// Same as Deactivate, except the six flags are combined by ComputeLicenseKey. That result goes
 		/// where Deactivate passes an empty string.
 		/// </summary>
 		public static string DeactivateWithFlags(bool c, bool e, bool i, bool o, bool ae, bool af)
 		{
-			lock (Licensing2.DecryptingLicenseProvider.eyUudZFa7Q)
+			lock (Licensing2.DecryptingLicenseProvider.CacheLock)
 			{
 				ResultText = string.Empty;
-				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.e53w34m968awCm9P85taUZe(33554534)), null, true, false, true, false, Licensing2.DecryptingLicenseProvider.e7wM7VNnA(c, e, i, o, ae, af), string.Empty, null, false, false, false);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Deactivated);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Deactivated);
-				LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.ResolveTypeHandle(33554534)), null, true, false, true, false, Licensing2.DecryptingLicenseProvider.ComputeLicenseKey(c, e, i, o, ae, af), string.Empty, null, false, false, false);
+				LicenseServices.License.GetInstance().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				LicenseServices.License.GetInstance().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Deactivated);
+				LicenseServices.License.GetInstance().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Deactivated);
 				return ResultText;
 			}
 		}
@@ -69,13 +69,13 @@ namespace Activation
 		/// </summary>
 		public static bool Reactivate(string c)
 		{
-			lock (Licensing2.DecryptingLicenseProvider.eyUudZFa7Q)
+			lock (Licensing2.DecryptingLicenseProvider.CacheLock)
 			{
-				if (new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.e53w34m968awCm9P85taUZe(33554534)), null, true, false, false, true, c, string.Empty, null, false, false, false) != null)
+				if (new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.ResolveTypeHandle(33554534)), null, true, false, false, true, c, string.Empty, null, false, false, false) != null)
 				{
-					LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Reactivated);
-					LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Reactivated);
-					LicenseServices.eMZOUdQWwc9w0BofZT.e5DYcrYaL().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Reactivated);
+					LicenseServices.License.GetInstance().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.Reactivated);
+					LicenseServices.License.GetInstance().eK68XydAA(IntelliLock.Licensing.LicenseStatus.Reactivated);
+					LicenseServices.License.GetInstance().enRtH6Uke(IntelliLock.Licensing.LicenseStatus.Reactivated);
 					return true;
 				}
 				return false;

@@ -42,5 +42,9 @@ namespace FennoRix
 
         public const string SMARTRecSection = "SMARTRecorder";
         public const string AllowIEAttributes = "allowieattributes";
+
+        //Player configuration: the Player's port is read under this section and key
+        public const string PORT = "Port";
+        public const string MAX_PORT_RETRY = "MaxPortRetry";
     }
 }

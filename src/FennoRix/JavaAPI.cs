@@ -355,9 +355,9 @@ namespace FennoRix
                 {
                     SetValueTokey(System.IO.Path.Combine(GetApplicationPath(), "appsa.exe.config"), path, bit);
                 }
-                if (System.IO.File.Exists(System.IO.Path.Combine(Routines.GetApplicationPath(), "main.exe.config")))
+                if (System.IO.File.Exists(System.IO.Path.Combine(GetApplicationPath(), "main.exe.config")))
                 {
-                    SetValueTokey(System.IO.Path.Combine(Routines.GetApplicationPath(), "main.exe.config"), path, bit);
+                    SetValueTokey(System.IO.Path.Combine(GetApplicationPath(), "main.exe.config"), path, bit);
                 }
             }
             catch (Exception ex)

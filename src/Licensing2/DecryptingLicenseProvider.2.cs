@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 namespace Licensing2
 {
-	[DesignTimeVisible(false)]
 	internal partial class DecryptingLicenseProvider : LicenseProvider
     {        
         /// <summary>

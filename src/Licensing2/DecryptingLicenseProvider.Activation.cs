@@ -35,7 +35,7 @@ namespace Licensing2
                         {
                             case "siowanc": AllowOffline = ParseFlag(parts[index * 2 + 1]); break;
                             case "sdowlabr": AllowTrial = ParseFlag(parts[index * 2 + 1]); break;
-                            case "sniu": ernhYL9rj = DecodeText(parts[index * 2 + 1]); break;
+                            case "sniu": ProductName = DecodeText(parts[index * 2 + 1]); break;
                             case "txuacbw6": IsAllowed = ParseFlag(parts[index * 2 + 1]); break;
                             case "txUWlpzAvxlp": CanRun = ParseFlag(parts[index * 2 + 1]); break;
                             case "smKtfb": ShowSplash = ParseFlag(parts[index * 2 + 1]); break;
@@ -50,7 +50,7 @@ namespace Licensing2
                             case "olr": AllowUpdate = ParseFlag(parts[index * 2 + 1]); break;
                             case "sfwnyai": AllowTelemetry = ParseFlag(parts[index * 2 + 1]); break;
                             case "olINOEyvrXv05GvsUYSO": AllowPlugins = ParseFlag(parts[index * 2 + 1]); break;
-                            case "diwlct": expsyB4hb = DecodeText(parts[index * 2 + 1]); break;
+                            case "diwlct": ProductCode = DecodeText(parts[index * 2 + 1]); break;
                             case "sya": LicenseTypeName = DecodeText(parts[index * 2 + 1]); break;
                             case "sxdns": GraceDays = ParseNumber(parts[index * 2 + 1]); break;
                             case "yszJaNsR2jWM4f": ReminderDays = ParseNumber(parts[index * 2 + 1]); break;
@@ -61,7 +61,7 @@ namespace Licensing2
                             case "des": CheckUntil = ParseDate(parts[index * 2 + 1]); break;
                             case "nd": AllowBackup = ParseFlag(parts[index * 2 + 1]); break;
                             case "ia": RetryLimit = ParseNumber(parts[index * 2 + 1]); break;
-                            case "eWhxskJF": e22PpayBX = ParseFlag(parts[index * 2 + 1]); break;
+                            case "eWhxskJF": AllowSync = ParseFlag(parts[index * 2 + 1]); break;
                             case "eylMAB": RetryDelay = ParseNumber(parts[index * 2 + 1]); break;
                             case "syaQkEUMyWwCB": AllowRemote = ParseFlag(parts[index * 2 + 1]); break;
                             case "luer": TimeoutSeconds = ParseNumber(parts[index * 2 + 1]); break;
@@ -70,19 +70,19 @@ namespace Licensing2
                             case "sar": AllowHooks = ParseFlag(parts[index * 2 + 1]); break;
                             case "syved": AllowScripts = ParseFlag(parts[index * 2 + 1]); break;
                             case "sniyo": AllowMacros = ParseFlag(parts[index * 2 + 1]); break;
-                            case "fewe": ejBoJUBIN = ParseFlag(parts[index * 2 + 1]); break;
+                            case "fewe": AllowTemplates = ParseFlag(parts[index * 2 + 1]); break;
                             case "hkan": AllowPreview = ParseFlag(parts[index * 2 + 1]); break;
                             case "oerafmy": AllowBeta = ParseFlag(parts[index * 2 + 1]); break;
                             case "os": AllowLegacy = ParseFlag(parts[index * 2 + 1]); break;
                             case "sycWLJnumhnUBmORPQJ90": AllowCompat = ParseFlag(parts[index * 2 + 1]); break;
-                            case "ypeoze": eh3GhLiha = ParseFlag(parts[index * 2 + 1]); break;
+                            case "ypeoze": AllowSharing = ParseFlag(parts[index * 2 + 1]); break;
                             case "er": AllowDiagnostics = ParseFlag(parts[index * 2 + 1]); break;
                             case "sw": AllowCrashReports = ParseFlag(parts[index * 2 + 1]); break;
                             case "spykter": AllowAutoStart = ParseFlag(parts[index * 2 + 1]); break;
                             case "osle": AllowTray = ParseFlag(parts[index * 2 + 1]); break;
                             case "eK": AllowMetrics = ParseFlag(parts[index * 2 + 1]); break;
                             case "eWhPybnwkCN": SupportUrl = DecodeText(parts[index * 2 + 1]); break;
-                            case "fewoqwCxfjE": e7R67UCMA = DecodeText(parts[index * 2 + 1]); break;
+                            case "fewoqwCxfjE": PurchaseUrl = DecodeText(parts[index * 2 + 1]); break;
                             case "nitr": ActivationUrl = DecodeText(parts[index * 2 + 1]); break;
                             case "TmZBPossrrlrvKM9ALl2": VerifyUrl = DecodeText(parts[index * 2 + 1]); break;
                             case "esOQvqrals3nE9dfqgl": RegisterUrl = DecodeText(parts[index * 2 + 1]); break;
@@ -90,7 +90,7 @@ namespace Licensing2
                             case "sa3yiv3x": ContactEmail = DecodeText(parts[index * 2 + 1]); break;
                             case "rms3kvx": HelpUrl = DecodeText(parts[index * 2 + 1]); break;
                             case "wxi": Comment = DecodeText(parts[index * 2 + 1]); break;
-                            case "xd13H0o9uct": eDLNDvCibr = DecodeText(parts[index * 2 + 1]); break;
+                            case "xd13H0o9uct": ExtraText = DecodeText(parts[index * 2 + 1]); break;
                             case "drpotyUctb":
                                 string propertyText = DecodeText(parts[index * 2 + 1]);
                                 string[] propertyParts = propertyText.Split('|');
@@ -99,7 +99,7 @@ namespace Licensing2
                                 break;
                         }
                     }
-                    if (AllowRemote || AllowAnalytics || AllowBackup || e22PpayBX || AllowLogging || AllowCache) { AllowHooks = false; }
+                    if (AllowRemote || AllowAnalytics || AllowBackup || AllowSync || AllowLogging || AllowCache) { AllowHooks = false; }
                 }
                 catch { return false; }
                 return true;
@@ -261,17 +261,17 @@ namespace Licensing2
 
                 try
                 {
-                    LicenseServices.LicenseStore.e5DYcrYaL().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.EvaluationExpired);
-                    if (LicenseServices.LicenseStore.e5DYcrYaL().eUvSj5YBi() == IntelliLock.Licensing.LicenseLocation.HDD)
+                    LicenseServices.License.GetInstance().ejRZYIFIb(IntelliLock.Licensing.LicenseStatus.EvaluationExpired);
+                    if (LicenseServices.License.GetInstance().eUvSj5YBi() == IntelliLock.Licensing.LicenseLocation.HDD)
                     {
-                        LicenseServices.LicenseStore.e5DYcrYaL().enRtH6Uke(LicenseServices.LicenseStore.e5DYcrYaL().e7QNuYQLn());
+                        LicenseServices.License.GetInstance().enRtH6Uke(LicenseServices.License.GetInstance().e7QNuYQLn());
                     }
 
-                    if (LicenseServices.LicenseStore.e5DYcrYaL().eUvSj5YBi() ==
+                    if (LicenseServices.License.GetInstance().eUvSj5YBi() ==
                         IntelliLock.Licensing.LicenseLocation.ExternalAssembly)
                     {
-                        LicenseServices.LicenseStore.e5DYcrYaL().eK68XydAA(
-                            LicenseServices.LicenseStore.e5DYcrYaL().e7QNuYQLn());
+                        LicenseServices.License.GetInstance().eK68XydAA(
+                            LicenseServices.License.GetInstance().e7QNuYQLn());
                     }
 
                     if (settings.AllowMetrics)

@@ -19,11 +19,11 @@ namespace Verification
 		{
 			// Uses the same lock object as the activation helpers, so licence checks never overlap
 			// with deactivation or reactivation.
-			lock (Licensing2.DecryptingLicenseProvider.eyUudZFa7Q)
+			lock (Licensing2.DecryptingLicenseProvider.CacheLock)
 			{
 				// The block counts as valid only when the provider returns non-null. A null
 				// result, including for a null or empty block, means false.
-				if (new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.e53w34m968awCm9P85taUZe(33554534)), null, true, false, false, false, string.Empty, string.Empty, c, false, true, false) != null)
+				if (new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.ResolveTypeHandle(33554534)), null, true, false, false, false, string.Empty, string.Empty, c, false, true, false) != null)
 				{
 					return true;
 				}
@@ -36,9 +36,9 @@ namespace Verification
 			// Reset first, so a call that writes nothing returns an empty array rather than the
 			// previous block.
 			ResultBytes = new byte[0];
-			lock (Licensing2.DecryptingLicenseProvider.eyUudZFa7Q)
+			lock (Licensing2.DecryptingLicenseProvider.CacheLock)
 			{
-				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.e53w34m968awCm9P85taUZe(33554534)), null, true, false, false, false, string.Empty, string.Empty, c, false, false, true);
+				new Licensing2.DecryptingLicenseProvider().e22xRDI8G(null, System.Type.GetTypeFromHandle(ResourceLookup.RuntimeHandles.ResolveTypeHandle(33554534)), null, true, false, false, false, string.Empty, string.Empty, c, false, false, true);
 			}
 			return ResultBytes;
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.ServiceProcess;
-using FennoRix.Routines;
 using System.IO.Pipes;
 using System.Security.Principal;
 using System.IO;

@@ -1,5 +1,4 @@
 using FennoRix.SystemLog;
-using FennoRix.Licensing;
 
 namespace FennoRix.Configuration
 {

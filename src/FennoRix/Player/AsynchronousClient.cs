@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using FennoRix.Configuration;
-using FennoRix.Routines;
 
 namespace FennoRix.Player
 {

@@ -44,15 +44,15 @@ namespace FennoRix.ROI
 
         public ROILogClass()
         {
-            _roiDetailFile = Path.Combine(Routines.GetApplicationPath(), _roiDetailFileName);
-            _roiReportFile = Path.Combine(Routines.GetApplicationPath(), _roiReportFileName);
+            _roiDetailFile = Path.Combine(JavaAPI.GetApplicationPath(), _roiDetailFileName);
+            _roiReportFile = Path.Combine(JavaAPI.GetApplicationPath(), _roiReportFileName);
             _roiLogMonth = string.Format(@"{0}/01/{1}", DateTime.Today.Month, DateTime.Today.Year);
         }
 
         public ROILogClass(TaskROIProperty roiTaskLog)
         {
-            _roiDetailFile = Path.Combine(Routines.GetApplicationPath(), _roiDetailFileName);
-            _roiReportFile = Path.Combine(Routines.GetApplicationPath(), _roiReportFileName);
+            _roiDetailFile = Path.Combine(JavaAPI.GetApplicationPath(), _roiDetailFileName);
+            _roiReportFile = Path.Combine(JavaAPI.GetApplicationPath(), _roiReportFileName);
             _roiLogMonth = string.Format(@"{0}/01/{1}", DateTime.Today.Month, DateTime.Today.Year);
             _roiTaskLog = roiTaskLog;
         }
@@ -68,7 +68,7 @@ namespace FennoRix.ROI
         {
             try
             {
-                if (Routines.PlayerType != default(RunModeEnum))
+                if (Routines.PlayerType != default(RunTimeType))
                     return;
 
                 if (FileExists())

@@ -1,5 +1,5 @@
 using System;
-using FennoRix.Routines;
+using FennoRix;
 
 namespace Licensing.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Licensing.Models;
-using FennoRix.Routines;
+using FennoRix;
 
 namespace Licensing.Providers
 {

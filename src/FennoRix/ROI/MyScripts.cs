@@ -99,7 +99,7 @@ namespace FennoRix.ROI
             string searchParam;
             try
             {
-                searchParam = @"Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
+                searchParam = @"ROILog/Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
 
                 XmlNodeList nodeTask = doc.SelectNodes(searchParam);
                 if (nodeTask.Count > 0)
@@ -127,10 +127,9 @@ namespace FennoRix.ROI
                 // Set before the load, so it stays true even if the load or save below fails.
                 _isINsert = true;
                 doc.Load(_roiDetailFile);
-                // The query looks for /ROILog while lookups read Tasks/Task relative to the
-                // document; as created by FileExists, the root is ROILog and Tasks is its child,
-                // so a task appended here sits directly under ROILog.
-                XmlNode node = doc.SelectSingleNode(@"/ROILog");
+                // Tasks are kept under ROILog/Tasks, where FileExists made room for them and the
+                // lookups search.
+                XmlNode node = doc.SelectSingleNode(@"/ROILog/Tasks");
                 XmlNode newTask = doc.CreateElement(@"Task");
                 XmlAttribute taskName = doc.CreateAttribute(@"Name");
                 taskName.Value = _roiTaskLog.taskName;
@@ -168,7 +167,7 @@ namespace FennoRix.ROI
             try
             {
                 string searchParam;
-                searchParam = @"Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
+                searchParam = @"ROILog/Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
                 XmlNodeList nodeTask = doc.SelectNodes(searchParam);
                 if (nodeTask != null && nodeTask.Count > 0)
                 {
@@ -385,12 +384,12 @@ namespace FennoRix.ROI
 
         private bool DeleteFile()
         {
-            // Creates or truncates the report file to just the opening tag, the shape
-            // SerializeAggregateRoi expects on first use.
+            // Creates or truncates the report file to the empty root element, the shape
+            // SerializeAggregateRoi expects on first use: it writes before the closing tag.
             FileStream reportFileCreate = File.Create(_roiReportFile);
 
             // UTF8Encoding(true).GetBytes emits no BOM; the true flag only affects GetPreamble.
-            Byte[] reportRoot = new UTF8Encoding(true).GetBytes(@"<TimeReturnOn>");
+            Byte[] reportRoot = new UTF8Encoding(true).GetBytes(@"<TimeReturnOn></TimeReturnOn>");
             reportFileCreate.Write(reportRoot, 0, reportRoot.Length);
 
             reportFileCreate.Close();
@@ -412,9 +411,7 @@ namespace FennoRix.ROI
                 FileStream roiReportFileWrite = File.OpenWrite(_roiReportFile);
                 Byte[] reportFileEnd = new UTF8Encoding(true).GetBytes(@"</TimeReturnOn>");
 
-                // On a freshly created file holding only the opening tag, this seek moves back
-                // over part of that opening tag rather than a closing tag, so the first entry
-                // overwrites it.
+                // Moves back over the closing tag, so the entry goes inside the root element.
                 roiReportFileWrite.Seek(-reportFileEnd.Length, SeekOrigin.End);
 
                 Byte[] generateRoi = ConvertXmlToByte(roi);

@@ -334,7 +334,7 @@ namespace FennoRix
                             {
                                 node1.AppendChild(newsection);
                             }
-                            document.Save(System.IO.Path.Combine(GetApplicationPath(), "appsa.exe.config"));
+                            document.Save(path);
                             Configuration.AAConfiguration.SetValue(Configuration.AAComponents.Main, "JavaBitJreSelection", "Path", javapath.ToLower());
                             Configuration.AAConfiguration.SetValue(Configuration.AAComponents.Main, "JavaBitJreSelection", "Bit", bit.ToLower());
                         }

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using FennoRix.Configuration;
+using FennoRix.SettingsSectionTypes;
+using Microsoft.Win32;
+using Xunit;
+
+namespace FennoRix.Tests
+{
+    public class PluginTests : WorkingFolder
+    {
+        public PluginTests()
+        {
+            JavaAPI.javarunflag = false;
+            JavaAPI.IsJava64BitFlag = false;
+        }
+
+        [Fact]
+        public void OnlyA64PreferenceMeansJava64Bit()
+        {
+            Assert.False(JavaAPI.GetjavaBitFlag());
+            AAConfiguration.SetValue(AAComponents.Main, "Preferences", "JavaBit", "32");
+            Assert.False(JavaAPI.GetjavaBitFlag());
+            AAConfiguration.SetValue(AAComponents.Main, "Preferences", "JavaBit", "64");
+            Assert.True(JavaAPI.GetjavaBitFlag());
+        }
+
+        [Theory]
+        [InlineData("64", true)]
+        [InlineData("32", false)]
+        public void JavaWindowRunStartsTheBridgeOfThePreference(string bit, bool is64)
+        {
+            JavaAPI.IsJava64BitFlag = !is64;
+            AAConfiguration.SetValue(AAComponents.Main, "Preferences", "JavaBit", bit);
+
+            JavaAPI.JavaWindowRun();
+
+            Assert.True(JavaAPI.javarunflag);
+            Assert.Equal(is64, JavaAPI.IsJava64BitFlag);
+        }
+
+        [Fact]
+        public void SetJresettingSkipsForExesAndFindsAnInstalledJre()
+        {
+            JavaAPI.IsJavaCreateExe = true;
+            Assert.Null(JavaAPI.SetJresetting(IntPtr.Zero));
+            JavaAPI.IsJavaCreateExe = false;
+
+            string jre = Path.Combine(Folder, "jre") + "/";
+            Directory.CreateDirectory(jre + "jre6/bin");
+            Directory.CreateDirectory(jre + "bin");
+            File.WriteAllText(jre + "jre6/bin/java.exe", "");
+            File.WriteAllText(jre + "bin/jaccess.jar", "");
+            JavaAPI.TAJREPath = jre;
+
+            Assert.Equal("", JavaAPI.SetJresetting(IntPtr.Zero));
+        }
+
+        [Fact]
+        public void SetBitRecordsTheBitnessInEachConfigFileOnce()
+        {
+            string section = "<configuration><ApplicationSettings><FennoRix.Configuration.Main><JavaBitJreSelection/></FennoRix.Configuration.Main></ApplicationSettings><{0}/></configuration>";
+            File.WriteAllText(Path.Combine(Folder, "appsa.exe.config"), string.Format(section, "appsa"));
+            File.WriteAllText(Path.Combine(Folder, "main.exe.config"), string.Format(section, "main"));
+            MethodInfo setBit = typeof(JavaAPI).GetMethod("SetBit", BindingFlags.Static | BindingFlags.NonPublic);
+            PublicSettings.Default.DynamicJava = true;
+            try
+            {
+                setBit.Invoke(null, new object[] { "/opt/Java/JRE/", "64" });
+                setBit.Invoke(null, new object[] { "/opt/Java/JRE/", "64" });
+            }
+            finally
+            {
+                PublicSettings.Default.DynamicJava = false;
+            }
+
+            foreach (string name in new[] { "appsa", "main" })
+            {
+                XmlDocument document = new XmlDocument();
+                document.Load(Path.Combine(Folder, name + ".exe.config"));
+                Assert.NotNull(document.SelectSingleNode("configuration/" + name));
+                XmlNodeList entries = document.SelectNodes("//Bitsetting");
+                Assert.Equal(1, entries.Count);
+                Assert.Equal("/opt/java/jre/", entries[0]["Path"].InnerText);
+                Assert.Equal("64", entries[0]["Bit"].InnerText);
+            }
+            Assert.Equal("/opt/java/jre/", AAConfiguration.GetValue(AAComponents.Main, "JavaBitJreSelection", "Path", ""));
+            Assert.Equal("64", AAConfiguration.GetValue(AAComponents.Main, "JavaBitJreSelection", "Bit", ""));
+        }
+
+        [Fact]
+        public void PluginChecksAnswerFromWhatIsInstalled()
+        {
+            PluginSettings plugins = new PluginSettings();
+            Assert.Equal(1, plugins.PluginSL());
+            Assert.True(plugins.CheckUACStatus());
+
+            string directory = Directory.GetCurrentDirectory();
+            Assert.False(plugins.IsSLInstalled());
+            Assert.Equal(directory, Directory.GetCurrentDirectory());
+
+            Assert.False(plugins.IsFlashIEDebuggerPlayerInstalled());
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX"))
+                    key.SetValue("Version", "10.1.51.66");
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Macromedia\FlashPlayerPlugin"))
+                    key.SetValue("Version", "11.0.1.152");
+                Assert.True(plugins.IsFlashIEDebuggerPlayerInstalled());
+                Assert.False(plugins.IsFlashPluginDebuggerPlayerInstalled());
+
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Macromedia\FlashPlayerPlugin"))
+                    key.SetValue("Version", "10.1.51.66");
+                Assert.True(plugins.IsFlashPluginDebuggerPlayerInstalled());
+                Assert.False(plugins.CheckFlashDebuggerInstall());
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Macromedia", false);
+            }
+        }
+    }
+}

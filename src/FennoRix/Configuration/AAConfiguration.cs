@@ -31,25 +31,20 @@ namespace FennoRix.Configuration
     /// </summary>
     public static class AAConfiguration
     {
-        private static readonly object _lock = new object();
-
         /// <summary>
         /// A missing file, section or key gives defaultValue.
         /// </summary>
         public static string GetValue(AAComponents component, string section, string key, string defaultValue)
         {
-            lock (_lock)
-            {
-                string file = ConfigFile(component);
-                if (!File.Exists(file))
-                    return defaultValue;
+            string file = ConfigFile(component);
+            if (!File.Exists(file))
+                return defaultValue;
 
-                XmlDocument document = new XmlDocument();
-                document.XmlResolver = null;
-                document.Load(file);
-                XmlNode node = document.SelectSingleNode(SectionPath(component) + "/" + section + "/" + key);
-                return node == null ? defaultValue : node.InnerText;
-            }
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.Load(file);
+            XmlNode node = document.SelectSingleNode(SectionPath(component) + "/" + section + "/" + key);
+            return node == null ? defaultValue : node.InnerText;
         }
 
         /// <summary>
@@ -57,27 +52,24 @@ namespace FennoRix.Configuration
         /// </summary>
         public static void SetValue(AAComponents component, string section, string key, string value)
         {
-            lock (_lock)
-            {
-                string file = ConfigFile(component);
-                XmlDocument document = new XmlDocument();
-                document.XmlResolver = null;
-                if (File.Exists(file))
-                    document.Load(file);
-                else
-                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+            string file = ConfigFile(component);
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            if (File.Exists(file))
+                document.Load(file);
+            else
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
 
-                XmlNode node = document;
-                foreach (string name in (SectionPath(component) + "/" + section + "/" + key).Split('/'))
-                {
-                    XmlNode child = node.SelectSingleNode(name);
-                    if (child == null)
-                        child = node.AppendChild(document.CreateElement(name));
-                    node = child;
-                }
-                node.InnerText = value;
-                document.Save(file);
+            XmlNode node = document;
+            foreach (string name in (SectionPath(component) + "/" + section + "/" + key).Split('/'))
+            {
+                XmlNode child = node.SelectSingleNode(name);
+                if (child == null)
+                    child = node.AppendChild(document.CreateElement(name));
+                node = child;
             }
+            node.InnerText = value;
+            document.Save(file);
         }
 
         private static string ConfigFile(AAComponents component)

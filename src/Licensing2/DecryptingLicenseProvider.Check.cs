@@ -94,8 +94,10 @@ namespace Licensing2
 				byte[] data = File.ReadAllBytes(path);
 				status = settings.TryVerify(data) && settings.Load(data) ? LicenseStatus.Licensed : LicenseStatus.InvalidSignature;
 			}
-			// Deactivation and reactivation set the statuses themselves, from their result.
-			if (!deactivate && !reactivate)
+			// Only a plain check records its status and throws: deactivation and reactivation set
+			// the statuses themselves, from their result.
+			bool plainCheck = !deactivate && !reactivate;
+			if (plainCheck)
 			{
 				LicenseServices.License.GetInstance().ejRZYIFIb(status);
 				LicenseServices.License.GetInstance().enRtH6Uke(status);
@@ -103,7 +105,7 @@ namespace Licensing2
 
 			if (status != LicenseStatus.Licensed)
 			{
-				if (allowExceptions && !deactivate && !reactivate)
+				if (allowExceptions && plainCheck)
 					throw new LicenseException(e, i);
 				return null;
 			}

@@ -1,3 +1,5 @@
+using System;
+using System.Text;
 using FennoRix.Communication;
 using FennoRix.Configuration;
 using FennoRix.Security;
@@ -18,6 +20,11 @@ namespace FennoRix.Tests
                 Assert.Equal(text, security.DecryptString(cipher, "key"));
             }
             Assert.Equal("", security.DecryptString("not base64 !", "key"));
+
+            // The key argument is the key: bytes encrypted with it decrypt as a string with it.
+            byte[] bytes = security.EncryptBytes(Encoding.UTF8.GetBytes("plain text"), "key");
+            Assert.Equal("plain text", security.DecryptString(Convert.ToBase64String(bytes), "key"));
+            Assert.NotEqual(security.EncryptString("plain text", "key"), security.EncryptString("plain text", "other key"));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace FennoRix.Security
                 byte[] results;
                 UTF8Encoding UTF8 = new UTF8Encoding();
                 MD5CryptoServiceProvider HashProvider = new MD5CryptoServiceProvider();
-                byte[] Key3DES = HashProvider.ComputeHash(_key);
+                byte[] Key3DES = HashProvider.ComputeHash(UTF8.GetBytes(Key));
                 TripleDESCryptoServiceProvider TDESAlgorithm = new TripleDESCryptoServiceProvider();
                 TDESAlgorithm.Key = Key3DES;
                 TDESAlgorithm.Mode = CipherMode.ECB;
@@ -75,7 +75,7 @@ namespace FennoRix.Security
                 byte[] results;
                 UTF8Encoding UTF8 = new UTF8Encoding();
                 MD5CryptoServiceProvider HashProvider = new MD5CryptoServiceProvider();
-                byte[] Key3DES = HashProvider.ComputeHash(_key);
+                byte[] Key3DES = HashProvider.ComputeHash(UTF8.GetBytes(Key));
                 TripleDESCryptoServiceProvider TDESAlgorithm = new TripleDESCryptoServiceProvider();
                 TDESAlgorithm.Key = Key3DES;
                 TDESAlgorithm.Mode = CipherMode.ECB;

@@ -56,8 +56,11 @@ namespace FennoRix.Communication
                 return lastError.ToString();
 
             m_IsConnected = true;
+            pipeStream = null;
             m_ReadThread = new Thread(Read);
             m_ReadThread.Start();
+            // SendMessage writes to the stream the reader makes: wait for it, or for the reader to end.
+            SpinWait.SpinUntil(() => pipeStream != null || !m_ReadThread.IsAlive);
 
             return "";
         }
@@ -81,7 +84,9 @@ namespace FennoRix.Communication
             if (Loader.ResourceLoader.DecryptAndVerify(20))
                 return;
 
-            pipeStream = new FileStream(safeHandle, FileAccess.ReadWrite, 4096, true);
+            // Disconnect clears safeHandle while this thread runs, so the handle to close is kept here.
+            SafeFileHandle handle = safeHandle;
+            pipeStream = new FileStream(handle, FileAccess.ReadWrite, 4096, true);
 
             List<byte> messageData = new List<byte>();
             byte[] chBuf = new byte[4096];
@@ -157,8 +162,9 @@ namespace FennoRix.Communication
                     }
                 }
             }
+            m_IsConnected = false;
             pipeStream.Close();
-            safeHandle.Close();
+            handle.Close();
         }
 
         public void SendMessage(Message message)

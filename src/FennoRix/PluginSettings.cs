@@ -225,15 +225,19 @@ namespace FennoRix
                 Proc.StartInfo.Arguments = "PluginSL";
                 Proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                // With UseShellExecute false the runas verb has no effect, so the child runs with
-                // this process's own rights.
-                if (CheckUACStatus())
+                // The child runs elevated when this process lacks full rights. The runas verb
+                // takes effect only through the shell, which cannot redirect the error output.
+                bool elevate = !CheckUACStatus();
+                if (elevate)
                     Proc.StartInfo.Verb = "runas";
 
-                Proc.StartInfo.UseShellExecute = false;
-                Proc.StartInfo.RedirectStandardError = true;
+                Proc.StartInfo.UseShellExecute = elevate;
+                Proc.StartInfo.RedirectStandardError = !elevate;
                 Proc.StartInfo.CreateNoWindow = true;
                 Proc.Start();
+                // Read to its end, so a child that fills the error pipe cannot block the wait.
+                if (!elevate)
+                    Proc.StandardError.ReadToEnd();
                 Proc.WaitForExit();
                 exitCode = Proc.ExitCode;
             }
@@ -255,13 +259,16 @@ namespace FennoRix
                 Proc.StartInfo.Arguments = "PluginFlashFlex";
                 Proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                if (CheckUACStatus())
+                bool elevate = !CheckUACStatus();
+                if (elevate)
                     Proc.StartInfo.Verb = "runas";
 
-                Proc.StartInfo.UseShellExecute = false;
-                Proc.StartInfo.RedirectStandardError = true;
+                Proc.StartInfo.UseShellExecute = elevate;
+                Proc.StartInfo.RedirectStandardError = !elevate;
                 Proc.StartInfo.CreateNoWindow = true;
                 Proc.Start();
+                if (!elevate)
+                    Proc.StandardError.ReadToEnd();
                 Proc.WaitForExit();
                 exitCode = Proc.ExitCode;
             }
@@ -393,8 +400,8 @@ namespace FennoRix
         {
             bool installed = false;
 
-            // Runs only when PROCESSOR_ARCHITECTURE has no "64" in it, and then needs both the
-            // native and Wow6432node keys to be present.
+            // Runs only when PROCESSOR_ARCHITECTURE has no "64" in it, on a 32-bit system, which
+            // has no Wow6432node branch, so either key counts.
             if (DoesWinOSNot64BitEditionIA64())
             {
                 string key64bit = @"SOFTWARE\Microsoft\MicrosoftSilverlightSDK";
@@ -405,7 +412,7 @@ namespace FennoRix
                     RegistryKey value64bit = Registry.LocalMachine.OpenSubKey(key64bit);
                     RegistryKey value32bit = Registry.LocalMachine.OpenSubKey(key32bit);
 
-                    if (value64bit != null && value32bit != null)
+                    if (value64bit != null || value32bit != null)
                         installed = true;
                 }
                 catch (Exception)
@@ -440,12 +447,11 @@ namespace FennoRix
 
         /// <summary>
         /// Changes the current directory to the registry-derived folder for the run and never
-        /// restores it; an empty folder makes SetCurrentDirectory throw before the try.
+        /// restores it; an empty folder makes SetCurrentDirectory throw, which returns false.
         /// </summary>
         private bool ConfigureSLStartup(string args, out string errorMsg)
         {
             errorMsg = string.Empty;
-            Directory.SetCurrentDirectory(this.InstallationFolderSL);
             ProcessStartInfo psi = new ProcessStartInfo(FennoRix.Common.PluginSetupPath);
             psi.Arguments = args;
             psi.UseShellExecute = false;
@@ -456,17 +462,20 @@ namespace FennoRix
 
             try
             {
+                Directory.SetCurrentDirectory(this.InstallationFolderSL);
                 using (Process p = Process.Start(psi))
                 {
-                    // Reads standard output to the end before ExitCode is read, so a child that
-                    // fills the pipe cannot block; ReadToEnd returning means the output stream has
-                    // closed.
+                    // Reads standard output to the end before waiting, and drains the error output
+                    // meanwhile, so a child that fills either pipe cannot block; the output can close
+                    // before the child has exited.
+                    p.BeginErrorReadLine();
                     using (StreamReader sr = p.StandardOutput)
                     {
                         string s = sr.ReadToEnd();
                         Console.Write(s);
                     }
 
+                    p.WaitForExit();
                     if (p.ExitCode == 0)
                         return true;
                     else
@@ -560,7 +569,7 @@ namespace FennoRix
                 }
                 else if (!File.Exists(filePath) && (Routines.PlayerType != RunTimeType.SL))
                 {
-                    textConent = string.Format(APACHE_SL_MM_CONTENT, Application.StartupPath);
+                    textConent = string.Format(APACHE_SL_MM_CONTENT, Application.StartupPath + Path.DirectorySeparatorChar);
                     File.AppendAllText(filePath, textConent, Encoding.UTF8);
                 }
                 return true;

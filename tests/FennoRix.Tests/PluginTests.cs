@@ -91,6 +91,34 @@ namespace FennoRix.Tests
         }
 
         [Fact]
+        public void SilverlightStepsFindTheSdkAndTheLoaderAndReportAMissingFolder()
+        {
+            PluginSettings plugins = new PluginSettings();
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+
+            object[] startup = { "PluginSL", null };
+            Assert.False((bool)typeof(PluginSettings).GetMethod("ConfigureSLStartup", flags).Invoke(plugins, startup));
+            Assert.NotEqual("", startup[1]);
+
+            string mmcfg = Path.Combine(Folder, "mm.cfg");
+            Assert.True((bool)typeof(PluginSettings).GetMethod("CreateMMCFG", flags).Invoke(plugins, new object[] { mmcfg, null }));
+            Assert.StartsWith("PreloadSwf=" + Path.Combine(System.Windows.Forms.Application.StartupPath, "AAMainLoader.swf") + "\r\n", File.ReadAllText(mmcfg));
+
+            string architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "x86");
+            try
+            {
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\MicrosoftSilverlightSDK").Close();
+                Assert.True((bool)typeof(PluginSettings).GetMethod("CheckSLDeveloperRuntimeInstalled", flags).Invoke(plugins, null));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\MicrosoftSilverlightSDK", false);
+            }
+        }
+
+        [Fact]
         public void PluginChecksAnswerFromWhatIsInstalled()
         {
             PluginSettings plugins = new PluginSettings();

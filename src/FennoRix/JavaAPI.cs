@@ -178,13 +178,13 @@ namespace FennoRix
                                 }
                             }
                             // The text up to "java.exe" is cut off, its directory taken, and then
-                            // that directory's parent. For example "C:\Java\jre\bin\java.exe"
-                            // gives "C:\Java\jre\bin" and then "C:\Java\jre". If the output lacks
-                            // "java.exe", IndexOf returns -1 and Substring throws. The catch below
-                            // swallows that, so TAJREPath keeps its old value even though the
-                            // bitness was already updated.
+                            // that directory's parent, ending with a separator as IsPathExist needs.
+                            // For example "C:\Java\jre\bin\java.exe" gives "C:\Java\jre\bin" and
+                            // then "C:\Java\jre\". If the output lacks "java.exe", IndexOf returns
+                            // -1 and Substring throws. The catch below swallows that, so TAJREPath
+                            // keeps its old value even though the bitness was already updated.
                             TAJREPath = System.IO.Path.GetDirectoryName(s.Stdout.Substring(0, s.Stdout.IndexOf("java.exe")));
-                            TAJREPath = System.IO.Directory.GetParent(TAJREPath).ToString();
+                            TAJREPath = System.IO.Directory.GetParent(TAJREPath).ToString() + System.IO.Path.DirectorySeparatorChar;
                         }
                     }
                 }
@@ -260,15 +260,16 @@ namespace FennoRix
                 for (int i = 0; i < strFiles32.Length; i++)
                 {
                     // The array order matters. Entries 0 to 4 go under javafolders, entry 4 is
-                    // also copied under lib, and entries after 4 go under javaBinfolders. With
-                    // strPath "C:\X\", entry 0 lands at "C:\X\jre6\bin\ajrt.dll".
+                    // also copied under lib by its file name, and entries after 4 go under
+                    // javaBinfolders by their file names. With strPath "C:\X\", entry 0 lands at
+                    // "C:\X\jre6\bin\ajrt.dll" and entry 5 at "C:\X\jre6\bin\instrument.dll".
                     if (i > 4)
-                        System.IO.File.Copy(Application.StartupPath + "\\jre32\\" + strFiles32[i], strPath + javaBinfolders + "\\" + strFiles32[i], true);
+                        System.IO.File.Copy(Application.StartupPath + "\\jre32\\" + strFiles32[i], strPath + javaBinfolders + "\\" + System.IO.Path.GetFileName(strFiles32[i]), true);
                     else
                     {
                         System.IO.File.Copy(Application.StartupPath + "\\jre32\\" + strFiles32[i], strPath + javafolders + "\\" + strFiles32[i], true);
                         if (i == 4)
-                            System.IO.File.Copy(Application.StartupPath + "\\jre32\\" + strFiles32[i], strPath + @"lib\" + strFiles32[i], true);
+                            System.IO.File.Copy(Application.StartupPath + "\\jre32\\" + strFiles32[i], strPath + @"lib\" + System.IO.Path.GetFileName(strFiles32[i]), true);
                     }
                 }
                 //If found a different folder is overwriting its settings in Main.config file
@@ -301,7 +302,7 @@ namespace FennoRix
                 // appended a second time.
                 if (newsection == null)
                 {
-                    node1 = document.SelectSingleNode("configuration/ApplicationSettings");
+                    node1 = document.SelectSingleNode("configuration/ApplicationSettings/FennoRix.Configuration.Main");
                     newsection = document.CreateElement("JavaBitJreSelection");
                 }
                 else
@@ -378,12 +379,12 @@ namespace FennoRix
                     // Same index split as the 32-bit copy, so strFiles64 must keep the same order
                     // as strFiles32.
                     if (i > 4)
-                        System.IO.File.Copy(Application.StartupPath + "\\jre64\\" + strFiles64[i], strPath + javaBinfolders + "\\" + strFiles64[i], true);
+                        System.IO.File.Copy(Application.StartupPath + "\\jre64\\" + strFiles64[i], strPath + javaBinfolders + "\\" + System.IO.Path.GetFileName(strFiles64[i]), true);
                     else
                     {
                         System.IO.File.Copy(Application.StartupPath + "\\jre64\\" + strFiles64[i], strPath + javafolders + "\\" + strFiles64[i], true);
                         if (i == 4)
-                            System.IO.File.Copy(Application.StartupPath + "\\jre64\\" + strFiles64[i], strPath + @"lib\" + strFiles64[i], true);
+                            System.IO.File.Copy(Application.StartupPath + "\\jre64\\" + strFiles64[i], strPath + @"lib\" + System.IO.Path.GetFileName(strFiles64[i]), true);
                     }
                 }
 

@@ -61,9 +61,10 @@ namespace FennoRix.Tests
         [Fact]
         public void SetBitRecordsTheBitnessInEachConfigFileOnce()
         {
-            string section = "<configuration><ApplicationSettings><FennoRix.Configuration.Main><JavaBitJreSelection/></FennoRix.Configuration.Main></ApplicationSettings><{0}/></configuration>";
-            File.WriteAllText(Path.Combine(Folder, "appsa.exe.config"), string.Format(section, "appsa"));
-            File.WriteAllText(Path.Combine(Folder, "main.exe.config"), string.Format(section, "main"));
+            // main's file holds the JavaBitJreSelection section already, appsa's gets it on the first call.
+            string section = "<configuration><ApplicationSettings><FennoRix.Configuration.Main>{1}</FennoRix.Configuration.Main></ApplicationSettings><{0}/></configuration>";
+            File.WriteAllText(Path.Combine(Folder, "appsa.exe.config"), string.Format(section, "appsa", ""));
+            File.WriteAllText(Path.Combine(Folder, "main.exe.config"), string.Format(section, "main", "<JavaBitJreSelection/>"));
             MethodInfo setBit = typeof(JavaAPI).GetMethod("SetBit", BindingFlags.Static | BindingFlags.NonPublic);
             PublicSettings.Default.DynamicJava = true;
             try
@@ -81,7 +82,8 @@ namespace FennoRix.Tests
                 XmlDocument document = new XmlDocument();
                 document.Load(Path.Combine(Folder, name + ".exe.config"));
                 Assert.NotNull(document.SelectSingleNode("configuration/" + name));
-                XmlNodeList entries = document.SelectNodes("//Bitsetting");
+                Assert.Equal(1, document.SelectNodes("//JavaBitJreSelection").Count);
+                XmlNodeList entries = document.SelectNodes("configuration/ApplicationSettings/FennoRix.Configuration.Main/JavaBitJreSelection/Bitsetting");
                 Assert.Equal(1, entries.Count);
                 Assert.Equal("/opt/java/jre/", entries[0]["Path"].InnerText);
                 Assert.Equal("64", entries[0]["Bit"].InnerText);

@@ -48,6 +48,18 @@ namespace FennoRix.Tests
         }
 
         [Fact]
+        public void AReportTooShortForItsClosingTagIsNotLeftOpen()
+        {
+            string report = Path.Combine(Folder, "ROIReportLog.xml");
+            File.WriteAllText(report, "");
+
+            Write("Invoice", TaskStatusEnum.Play);
+
+            Assert.Equal("1", Tasks()[0].Attributes["NumberOfExecution"].Value);
+            File.Open(report, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void RenameMovesTheRecordAndDeleteRemovesIt()
         {
             Write("Old", TaskStatusEnum.Play);

@@ -162,7 +162,8 @@ namespace FennoRix.ROI
         {
             XmlDocument doc = new XmlDocument();
             // Loaded outside the try, so a missing or malformed file throws out of this method and
-            // is swallowed by WriteToRoiLogFile; the save below runs even when the update throws.
+            // is swallowed by WriteToRoiLogFile; the save runs only when the update completes, so a
+            // half-updated record is not kept.
             doc.Load(_roiDetailFile);
             try
             {
@@ -182,12 +183,12 @@ namespace FennoRix.ROI
                         }
                     }
                 }
+                doc.Save(_roiDetailFile);
             }
             catch (Exception)
             {
                 //do nothing for now.
             }
-            doc.Save(_roiDetailFile);
         }
         /// <summary>
         /// Updatd task record element object.
@@ -408,19 +409,22 @@ namespace FennoRix.ROI
                     DeleteFile();
                 // OpenWrite does not truncate; the seek below overwrites the closing tag and the
                 // new entry plus a fresh closing tag extends the file.
-                FileStream roiReportFileWrite = File.OpenWrite(_roiReportFile);
-                Byte[] reportFileEnd = new UTF8Encoding(true).GetBytes(@"</TimeReturnOn>");
+                // Closed by the using block also when the seek or a write throws.
+                using (FileStream roiReportFileWrite = File.OpenWrite(_roiReportFile))
+                {
+                    Byte[] reportFileEnd = new UTF8Encoding(true).GetBytes(@"</TimeReturnOn>");
 
-                // Moves back over the closing tag, so the entry goes inside the root element.
-                roiReportFileWrite.Seek(-reportFileEnd.Length, SeekOrigin.End);
+                    // Moves back over the closing tag, so the entry goes inside the root element.
+                    roiReportFileWrite.Seek(-reportFileEnd.Length, SeekOrigin.End);
 
-                Byte[] generateRoi = ConvertXmlToByte(roi);
+                    Byte[] generateRoi = ConvertXmlToByte(roi);
 
-                roiReportFileWrite.Write(generateRoi, 0, generateRoi.Length);
-                roiReportFileWrite.Write(reportFileEnd, 0, reportFileEnd.Length);
+                    roiReportFileWrite.Write(generateRoi, 0, generateRoi.Length);
+                    roiReportFileWrite.Write(reportFileEnd, 0, reportFileEnd.Length);
 
-                roiReportFileWrite.Flush();
-                roiReportFileWrite.Close();
+                    roiReportFileWrite.Flush();
+                    roiReportFileWrite.Close();
+                }
             }
             catch (Exception)
             {

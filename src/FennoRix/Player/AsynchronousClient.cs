@@ -60,13 +60,17 @@ namespace FennoRix.Player
                     ipLocalEndPoint = new IPEndPoint(_ipAddress, Convert.ToInt32(sPort));
 
                 bool connected = false;
-                long t1 = GetTickCount();
+                // Unsigned, so the difference stays right when the tick count wraps.
+                uint t1 = GetTickCount();
                 while (!connected)
                 {                    
                     connected = CheckConnection(ipLocalEndPoint);
-                    long t2 = GetTickCount();
+                    uint t2 = GetTickCount();
                     if ((t2 - t1) >= 3000)
+                    {
+                        client.Close();
                         return;
+                    }
                 }
 
                 StateObject state = new StateObject();
@@ -78,6 +82,7 @@ namespace FennoRix.Player
             catch (Exception e)
             {
                 Log.Write(Log.Modules.Player, Log.LogTypes.FATAL, new StackFrame(0).GetMethod().Name, string.Empty, e);
+                client.Close();
             }
 
         }
@@ -103,7 +108,7 @@ namespace FennoRix.Player
             }
             catch
             {
-                
+                tcpClient.Close();
                 tcpClient = null;
                 GC.Collect();
                 Thread.Sleep(100);
@@ -179,7 +184,9 @@ namespace FennoRix.Player
                     // Signal that all bytes have been received.
                     client.Shutdown(SocketShutdown.Both);
                     client.Close();
-                }                
+                }
+                else
+                    client.Close();
                 
             }
             catch (Exception e)

@@ -30,13 +30,14 @@ namespace FennoRix.Tests
         [Fact]
         public void ATaskPlayedTwiceIsOneRecordWithAGrowingTotalAndAMonthlyReport()
         {
-            Write("Invoice", TaskStatusEnum.Play);
+            // A quote in the name, as a file name may have, must not keep the record from being found.
+            Write("Bob's invoice", TaskStatusEnum.Play);
             double first = Convert.ToDouble(Tasks()[0].Attributes["TotalROI"].Value);
-            Write("Invoice", TaskStatusEnum.Play);
+            Write("Bob's invoice", TaskStatusEnum.Play);
 
             XmlNodeList tasks = Tasks();
             Assert.Equal(1, tasks.Count);
-            Assert.Equal("Invoice", tasks[0].Attributes["Name"].Value);
+            Assert.Equal("Bob's invoice", tasks[0].Attributes["Name"].Value);
             Assert.Equal("2", tasks[0].Attributes["NumberOfExecution"].Value);
             double total = Convert.ToDouble(tasks[0].Attributes["TotalROI"].Value);
             Assert.True(total > first && first > 0);

@@ -99,7 +99,9 @@ namespace FennoRix.ROI
             string searchParam;
             try
             {
-                searchParam = @"ROILog/Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
+                // Every task is selected and the loop below compares the name, so a name with a
+                // quote cannot break the query.
+                searchParam = @"ROILog/Tasks/Task";
 
                 XmlNodeList nodeTask = doc.SelectNodes(searchParam);
                 if (nodeTask.Count > 0)
@@ -168,7 +170,9 @@ namespace FennoRix.ROI
             try
             {
                 string searchParam;
-                searchParam = @"ROILog/Tasks/Task[@Name='" + _roiTaskLog.taskName + @"']";
+                // Every task is selected and the loop below compares the name, so a name with a
+                // quote cannot break the query.
+                searchParam = @"ROILog/Tasks/Task";
                 XmlNodeList nodeTask = doc.SelectNodes(searchParam);
                 if (nodeTask != null && nodeTask.Count > 0)
                 {

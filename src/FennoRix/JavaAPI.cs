@@ -146,6 +146,14 @@ namespace FennoRix
                         SubprocessResult s = Subprocess.RunProgram(Application.StartupPath + "\\tajavarunconsole.exe", value.ToString(), 1000);
                         if (s.Stdout.Length > 0)
                         {
+                            // The text up to "java.exe" is cut off, its directory taken, and then
+                            // that directory's parent, ending with a separator as IsPathExist needs.
+                            // For example "C:\Java\jre\bin\java.exe" gives "C:\Java\jre\bin" and
+                            // then "C:\Java\jre\". If the output lacks "java.exe", IndexOf returns
+                            // -1 and Substring throws before the bitness or the bridge is touched;
+                            // the catch below swallows that, and both keep their old values.
+                            TAJREPath = System.IO.Path.GetDirectoryName(s.Stdout.Substring(0, s.Stdout.IndexOf("java.exe")));
+                            TAJREPath = System.IO.Directory.GetParent(TAJREPath).ToString() + System.IO.Path.DirectorySeparatorChar;
                             // Any "64" anywhere in the helper output selects the 64-bit bridge,
                             // including one inside the path. Any other non-empty output selects
                             // 32-bit.
@@ -177,14 +185,6 @@ namespace FennoRix
                                     javarunflag = true;
                                 }
                             }
-                            // The text up to "java.exe" is cut off, its directory taken, and then
-                            // that directory's parent, ending with a separator as IsPathExist needs.
-                            // For example "C:\Java\jre\bin\java.exe" gives "C:\Java\jre\bin" and
-                            // then "C:\Java\jre\". If the output lacks "java.exe", IndexOf returns
-                            // -1 and Substring throws. The catch below swallows that, so TAJREPath
-                            // keeps its old value even though the bitness was already updated.
-                            TAJREPath = System.IO.Path.GetDirectoryName(s.Stdout.Substring(0, s.Stdout.IndexOf("java.exe")));
-                            TAJREPath = System.IO.Directory.GetParent(TAJREPath).ToString() + System.IO.Path.DirectorySeparatorChar;
                         }
                     }
                 }

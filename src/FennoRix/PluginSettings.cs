@@ -299,6 +299,11 @@ namespace FennoRix
             {
                 return true;
             }
+            finally
+            {
+                if (uacKey != null)
+                    uacKey.Close();
+            }
 
             if (val)
             {
@@ -353,6 +358,7 @@ namespace FennoRix
                 if (flashKey != null)
                 {
                     object val = flashKey.GetValue(FlashValue);
+                    flashKey.Close();
                     if (val != null)
                     {
                         // Only this exact version string counts; any other installed version
@@ -381,6 +387,7 @@ namespace FennoRix
                 if (flashIEKey != null)
                 {
                     object val = flashIEKey.GetValue(FlashIEValue);
+                    flashIEKey.Close();
                     if (val != null)
                     {
                         if (val.ToString().Equals("10.1.51.66"))
@@ -414,6 +421,10 @@ namespace FennoRix
 
                     if (value64bit != null || value32bit != null)
                         installed = true;
+                    if (value64bit != null)
+                        value64bit.Close();
+                    if (value32bit != null)
+                        value32bit.Close();
                 }
                 catch (Exception)
                 {

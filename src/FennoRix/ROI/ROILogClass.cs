@@ -96,14 +96,11 @@ namespace FennoRix.ROI
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(_roiDetailFile);
-            string searchParam;
             try
             {
                 // Every task is selected and the loop below compares the name, so a name with a
                 // quote cannot break the query.
-                searchParam = @"ROILog/Tasks/Task";
-
-                XmlNodeList nodeTask = doc.SelectNodes(searchParam);
+                XmlNodeList nodeTask = doc.SelectNodes(@"ROILog/Tasks/Task");
                 if (nodeTask.Count > 0)
                 {
                     foreach (XmlNode item in nodeTask)
@@ -145,10 +142,9 @@ namespace FennoRix.ROI
                 newTask.Attributes.Append(lastExecution);
                 newTask.Attributes.Append(numberOfExecution);
                 newTask.Attributes.Append(totalROI);
-                XmlNode tempTask = newTask;
                 // Counters start at "0" so the first pass through UpdatedTaskDetails treats a Play
                 // as the first execution (count becomes 1).
-                newTask = UpdatedTaskDetails(tempTask);
+                newTask = UpdatedTaskDetails(newTask);
                 node.AppendChild(newTask);
                 doc.Save(_roiDetailFile);
             }
@@ -169,21 +165,18 @@ namespace FennoRix.ROI
             doc.Load(_roiDetailFile);
             try
             {
-                string searchParam;
                 // Every task is selected and the loop below compares the name, so a name with a
                 // quote cannot break the query.
-                searchParam = @"ROILog/Tasks/Task";
-                XmlNodeList nodeTask = doc.SelectNodes(searchParam);
+                XmlNodeList nodeTask = doc.SelectNodes(@"ROILog/Tasks/Task");
                 if (nodeTask != null && nodeTask.Count > 0)
                 {
                     foreach (XmlNode item in nodeTask)
                     {
                         if (item.Attributes[0].Value == _roiTaskLog.taskName)
                         {
-                            XmlNode node1 = item;
                             // The node is changed in place inside doc; the returned reference is
                             // not needed for the save.
-                            node1 = UpdatedTaskDetails(node1);
+                            UpdatedTaskDetails(item);
                         }
                     }
                 }
@@ -294,9 +287,8 @@ namespace FennoRix.ROI
         {
             // ROIManual comes from configuration with "1" as the default; a non-numeric setting
             // throws here and aborts the write.
-            double roiManual = default(double), roiPlay = 0;
-            roiManual = Convert.ToDouble(AAConfiguration.GetValue(AAComponents.Main, GeneralSection.GENERAL_SECTION, @"ROIManual", @"1"));
-            roiPlay = 0;
+            double roiManual = Convert.ToDouble(AAConfiguration.GetValue(AAComponents.Main, GeneralSection.GENERAL_SECTION, @"ROIManual", @"1"));
+            double roiPlay = 0;
             switch (_roiTaskLog.taskStatus)
             {
                 case TaskStatusEnum.DeployTask:
@@ -387,7 +379,7 @@ namespace FennoRix.ROI
             return true;
         }
 
-        private bool DeleteFile()
+        private bool CreateReportFile()
         {
             // Creates or truncates the report file to the empty root element, the shape
             // SerializeAggregateRoi expects on first use: it writes before the closing tag.
@@ -410,7 +402,7 @@ namespace FennoRix.ROI
             try
             {
                 if (!File.Exists(_roiReportFile))
-                    DeleteFile();
+                    CreateReportFile();
                 // OpenWrite does not truncate; the seek below overwrites the closing tag and the
                 // new entry plus a fresh closing tag extends the file.
                 // Closed by the using block also when the seek or a write throws.
@@ -484,7 +476,7 @@ namespace FennoRix.ROI
                         {
                             // Double addition saturates to infinity instead of throwing, so the
                             // overflow branch is not reached by this sum.
-                            roiSum += Convert.ToDouble(dataRow.FetchSum);
+                            roiSum += dataRow.FetchSum;
                             roiAggregateReport.Rows.Add(Convert.ToDateTime(dataRow.Fetchdt), roiSum);
                         }
                         catch (OverflowException)
@@ -520,8 +512,7 @@ namespace FennoRix.ROI
                 if (File.Exists(_roiReportFile))
                 {
                     doc.Load(_roiReportFile);
-                    string xpath = @"TimeReturnOn/roi";
-                    XmlNodeList nodeRoi = doc.SelectNodes(xpath);
+                    XmlNodeList nodeRoi = doc.SelectNodes(@"TimeReturnOn/roi");
                     roiTable.Columns.Add(@"Date", typeof(DateTime));
                     roiTable.Columns.Add(@"Roi", typeof(double));
                     if (nodeRoi.Count > 0)

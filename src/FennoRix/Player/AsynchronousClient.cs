@@ -28,7 +28,7 @@ namespace FennoRix.Player
 
         #region Private Static Methods
 
-        private static string strFamilyRecieved = string.Empty;
+        private static string strResponseReceived = string.Empty;
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         internal static extern UInt32 GetTickCount();
 
@@ -145,7 +145,7 @@ namespace FennoRix.Player
                 state.workSocket = client;
 
                 // Begin receiving the data from the remote device.
-                client.BeginReceive(state.buffer, 0, 256, System.Net.Sockets.SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                client.BeginReceive(state.buffer, 0, ClientStateObject.BufferSize, System.Net.Sockets.SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
             catch (Exception e)
             {
@@ -174,12 +174,12 @@ namespace FennoRix.Player
                     state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
 
                     // Get the rest of the data.
-                    client.BeginReceive(state.buffer, 0, 256, System.Net.Sockets.SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                    client.BeginReceive(state.buffer, 0, ClientStateObject.BufferSize, System.Net.Sockets.SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
                 }
                 else if (state.sb.Length > 1)
                 {
                     // All the data has arrived; put it in response.
-                    strFamilyRecieved = state.sb.ToString();
+                    strResponseReceived = state.sb.ToString();
 
                     // Signal that all bytes have been received.
                     client.Shutdown(SocketShutdown.Both);
@@ -198,11 +198,8 @@ namespace FennoRix.Player
 
         private static void SendMessage(Socket client, byte[] byteMessages)
         {
-            byte[] byteData;
-            byteData = byteMessages;
-
             // Begin sending the data to the remote device.
-            client.BeginSend(byteData, 0, byteData.Length, 0, new AsyncCallback(SendCallback), client);
+            client.BeginSend(byteMessages, 0, byteMessages.Length, 0, new AsyncCallback(SendCallback), client);
         }
 
         private static void SendCallback(IAsyncResult ar)

@@ -75,7 +75,7 @@ namespace FennoRix.Player
         /// </summary>
         private static string FilePathExtensionReplacement(string filePathOrext)
         {
-            string filePath = string.Empty;
+            string extensionMarker = string.Empty;
             // GetExtension returns an empty string when there is no extension, and throws on
             // invalid path characters, which the Start overloads catch and log.
             string ext = Path.GetExtension(filePathOrext).ToLower();
@@ -84,11 +84,11 @@ namespace FennoRix.Player
                 case ".tgr":
                     break;
                 case ".htk":
-                    filePath = "-AAFileExt-";
+                    extensionMarker = "-AAFileExt-";
                     break;
             }
 
-            return filePath;
+            return extensionMarker;
         }
 
         /// <summary>

@@ -154,13 +154,12 @@ namespace FennoRix
         /// </summary>
         internal void SetDirectoryUntilExit(string workingDir, string path)
         {
-            string root = path;
-            if (string.IsNullOrEmpty(root))
+            if (string.IsNullOrEmpty(path))
                 return;
 
             Process process = Process.GetCurrentProcess();
             process.Exited += delegate(object o, EventArgs e) { Directory.SetCurrentDirectory(workingDir); };
-            Directory.SetCurrentDirectory(root);
+            Directory.SetCurrentDirectory(path);
         }
         private string InstallationFolderPathSL()
         {
@@ -308,9 +307,7 @@ namespace FennoRix
             if (val)
             {
                 WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-                bool b = principal.IsInRole(WindowsBuiltInRole.Administrator);
-
-                if (!b)
+                if (!principal.IsInRole(WindowsBuiltInRole.Administrator))
                     return false;
             }
 
@@ -328,9 +325,8 @@ namespace FennoRix
             {
                 bool isFlashIEDebuggerPlayerInstalled = IsFlashIEDebuggerPlayerInstalled();
                 bool isFlashPluginDebuggerPlayerInstalled = IsFlashPluginDebuggerPlayerInstalled();
-                string system = Environment.ExpandEnvironmentVariables(@"%windir%\System32\Macromed\Flash");
-                string filespath = "dbgshim.dll";
-                string dll = system + "\\" + filespath;
+                string flashFolder = Environment.ExpandEnvironmentVariables(@"%windir%\System32\Macromed\Flash");
+                string dll = flashFolder + "\\" + APACHE_FLASHFLEX_FILE_PATH;
                 if (isFlashIEDebuggerPlayerInstalled)
                 {
                     if (isFlashPluginDebuggerPlayerInstalled)
@@ -378,16 +374,16 @@ namespace FennoRix
 
         public bool IsFlashPluginDebuggerPlayerInstalled()
         {
-            string FlashIEkey = @"SOFTWARE\Macromedia\FlashPlayerPlugin";
-            string FlashIEValue = "Version";
+            string FlashPluginKey = @"SOFTWARE\Macromedia\FlashPlayerPlugin";
+            string FlashPluginValue = "Version";
             bool found = false;
             try
             {
-                RegistryKey flashIEKey = Registry.LocalMachine.OpenSubKey(FlashIEkey, false);
-                if (flashIEKey != null)
+                RegistryKey flashPluginKey = Registry.LocalMachine.OpenSubKey(FlashPluginKey, false);
+                if (flashPluginKey != null)
                 {
-                    object val = flashIEKey.GetValue(FlashIEValue);
-                    flashIEKey.Close();
+                    object val = flashPluginKey.GetValue(FlashPluginValue);
+                    flashPluginKey.Close();
                     if (val != null)
                     {
                         if (val.ToString().Equals("10.1.51.66"))
@@ -521,8 +517,8 @@ namespace FennoRix
                 {
                     FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate);
 
-                    Byte[] title = Encoding.Unicode.GetBytes(APACHE_FLASHFLEX_MM_CONTENT);
-                    fileStream.Write(title, 0, title.Length);
+                    Byte[] content = Encoding.Unicode.GetBytes(APACHE_FLASHFLEX_MM_CONTENT);
+                    fileStream.Write(content, 0, content.Length);
                     fileStream.Close();
                 }
                 return true;

@@ -120,10 +120,10 @@ namespace FennoRix
             // strPath is joined by plain concatenation, so it must end with a separator. Both
             // java.exe under jre6/bin and bin\jaccess.jar under the root must exist.
             string topath = strPath + javaBinfolders + "\\java.exe";
-            if (System.IO.File.Exists(topath + ""))
+            if (System.IO.File.Exists(topath))
             {
                 topath = strPath + "bin\\jaccess.jar";
-                if (System.IO.File.Exists(topath + ""))
+                if (System.IO.File.Exists(topath))
                 {
                     return true;
                 }
@@ -321,15 +321,13 @@ namespace FennoRix
                 {
                     XmlNode node3 = document.CreateElement("Bitsetting");
                     {
-                        // The element created here is "Path" and holds the java path. The next one
-                        // is "Bit", whatever the variable names say.
-                        XmlNode bitnode = document.CreateElement("Path");
+                        XmlNode pathnode = document.CreateElement("Path");
                         {
-                            XmlNode pathnode = document.CreateElement("Bit");
-                            bitnode.InnerText = javapath.ToLower();
-                            pathnode.InnerText = bit.ToLower();
-                            node3.AppendChild(bitnode);
+                            XmlNode bitnode = document.CreateElement("Bit");
+                            pathnode.InnerText = javapath.ToLower();
+                            bitnode.InnerText = bit.ToLower();
                             node3.AppendChild(pathnode);
+                            node3.AppendChild(bitnode);
                             newsection.AppendChild(node3);
                             if (node1 != null)
                             {

@@ -105,7 +105,7 @@ namespace FennoRix.Communication
 
                 // A single byte 2 is appended after the XML as a terminator, presumably to let the
                 // receiver find the message end.
-                lstBytes.Add((byte)2);
+                lstBytes.Add(2);
                 return lstBytes.ToArray();
             }
             catch (Exception)
